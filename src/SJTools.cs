@@ -10,7 +10,7 @@ namespace DORDETEC.Common
     /// <summary>
     /// 系统工具类
     /// </summary>
-    public class SJTools
+    public static class SJTools
     {
         #region 提示对话框
         /// <summary>
@@ -54,9 +54,8 @@ namespace DORDETEC.Common
                 return false;
             }
             str = str.Trim();
-            // The sign class [+|-] also admits a literal '|', so "|5" passes; input is trimmed
-            // first, so surrounding spaces are allowed.
-            Regex r = new Regex(@"^[+|-]?\d+$");
+            // Input is trimmed first, so surrounding spaces are allowed.
+            Regex r = new Regex(@"^[+-]?\d+$");
             return r.IsMatch(str);
         }
         /// <summary>
@@ -135,9 +134,8 @@ namespace DORDETEC.Common
             {
                 return false;
             }
-            // The group (86)* may repeat, so "86861..." also matches; the input is not trimmed,
-            // unlike the number checks.
-            Regex r = new Regex(@"^(86)*1\d{10}$");
+            // The input is not trimmed, unlike the number checks.
+            Regex r = new Regex(@"^(86)?1\d{10}$");
             return r.IsMatch(str);
         }
         /// <summary>
@@ -159,7 +157,7 @@ namespace DORDETEC.Common
         /// </summary>
         /// <param name="intStr">整形字符串</param>
         /// <returns>转后的值</returns>
-        public static int String2Int(string intStr)
+        public static int String2Int(this string intStr)
         {
             if (intStr == null || intStr.Length <= 0)
             {

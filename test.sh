@@ -1,0 +1,18 @@
+#!/usr/bin/env bash
+# Installs what the build and the tests need when it is missing (Debian), then builds and runs
+# every test. Exits non-zero when the build or a test fails.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+missing=()
+for pkg in mono-complete xvfb xauth fonts-wqy-zenhei; do
+    dpkg -s "$pkg" >/dev/null 2>&1 || missing+=("$pkg")
+done
+if [ ${#missing[@]} -gt 0 ]; then
+    sudo=
+    [ "$(id -u)" -eq 0 ] || sudo=sudo
+    $sudo apt-get update
+    $sudo env DEBIAN_FRONTEND=noninteractive apt-get install -y "${missing[@]}"
+fi
+
+xvfb-run -a dotnet test tests/DORDETEC.Common.Tests
