@@ -1,11 +1,11 @@
 #!/usr/bin/env bash
-# Installs what the build and the tests need when it is missing (Debian), then builds and runs
-# every test. Exits non-zero when the build or a test fails.
+# Installs what the build and the tests need when it is missing (Debian), then builds the example
+# and runs every test. Exits non-zero when the build or a test fails.
 set -euo pipefail
 cd "$(dirname "$0")"
 
 missing=()
-for pkg in mono-complete xvfb xauth fonts-wqy-zenhei; do
+for pkg in mono-complete xvfb xauth fonts-wqy-zenhei socat gcc; do
     dpkg -s "$pkg" >/dev/null 2>&1 || missing+=("$pkg")
 done
 if [ ${#missing[@]} -gt 0 ]; then
@@ -15,4 +15,5 @@ if [ ${#missing[@]} -gt 0 ]; then
     $sudo env DEBIAN_FRONTEND=noninteractive apt-get install -y "${missing[@]}"
 fi
 
+dotnet build examples/SendFrame
 xvfb-run -a dotnet test tests/DORDETEC.Common.Tests

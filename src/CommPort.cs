@@ -258,11 +258,10 @@ namespace DORDETEC.Common
                 // set the properties of the read and write timeouts
                 GetCommTimeouts(hComm, ref ctoCommPort);
 
-                // Only an inter-byte gap of 65535 ms is set and both read totals are zero, so Read
-                // waits for the first byte without limit, then returns once numBytes have arrived
-                // or that gap passes.
+                // An inter-byte gap of 65535 ms and a read total of ReadTimeout are set, so Read
+                // returns once numBytes have arrived or ReadTimeout passes, with what has come.
                 ctoCommPort.ReadIntervalTimeout = UInt16.MaxValue;
-                ctoCommPort.ReadTotalTimeoutConstant = 0;
+                ctoCommPort.ReadTotalTimeoutConstant = _readTimeout;
                 ctoCommPort.ReadTotalTimeoutMultiplier = 0;                
                 ctoCommPort.WriteTotalTimeoutMultiplier = 0;
                 ctoCommPort.WriteTotalTimeoutConstant = 0;
