@@ -6,7 +6,8 @@ cd "$(dirname "$0")"
 
 missing=()
 for pkg in mono-complete xvfb xauth fonts-wqy-zenhei socat gcc; do
-    dpkg -s "$pkg" >/dev/null 2>&1 || missing+=("$pkg")
+    # A removed package keeps its config files and still answers dpkg -s, so ask for its status.
+    dpkg-query -W -f='${Status}' "$pkg" 2>/dev/null | grep -q ' installed$' || missing+=("$pkg")
 done
 if [ ${#missing[@]} -gt 0 ]; then
     sudo=
