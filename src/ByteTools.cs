@@ -411,7 +411,7 @@ namespace DORDETEC.Common
             int res = 0;
             for (int i = 0; i < data.Length; i++)
             {
-                res = (res + (data[i])) % 0xffff;
+                res = (res + (data[i])) % 0x10000;
             }            
             // The result is the low byte of the sum. With complementFlg it becomes the two's
             // complement, so the data plus it add to 0 modulo 256: {0x10, 0x20} gives 0x30, or
@@ -436,7 +436,7 @@ namespace DORDETEC.Common
             int res = 0;
             for (int i = 0; i < data.Length; i++)
             {
-                res = (res + (data[i])) % 0xffff;
+                res = (res + (data[i])) % 0x10000;
             }
             return (ushort)res;
         }

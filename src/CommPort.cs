@@ -234,6 +234,10 @@ namespace DORDETEC.Common
             // which the bare name does not reach.
             string strCOMPort = "\\\\.\\" + PortNum;
 
+            // A handle still held from an earlier Open, even one that threw, is released first;
+            // the exclusive CreateFile below would fail on it and lose it.
+            Close();
+
             // Share mode 0 asks for exclusive access, so this fails while another process holds
             // the port. Flags 0 opens the handle without overlapped I/O, so ReadFile and WriteFile
             // return only when they finish.
@@ -301,7 +305,7 @@ namespace DORDETEC.Common
                     throw (new ApplicationException("Invalid operation，can't open COM！"));
                 }
                 // Set only after SetCommState succeeds; if it throws, hComm still holds the handle
-                // while Opened is false, and Close still releases it because it tests hComm.
+                // while Opened is false, and Close or the next Open releases it.
                 _opened = true;
             }
         }

@@ -70,6 +70,13 @@ namespace DORDETEC.Common.Tests
             Assert.Equal(0xD0, ByteTools.CalcBytesSum(new byte[] { 0x10, 0x20 }, true));
             Assert.Equal(0x2C, ByteTools.CalcBytesSum(new byte[] { 0xFF, 0x2D }, false));
             Assert.Equal(0x012C, ByteTools.CalcBytesSum16(new byte[] { 0xFF, 0x2D }));
+            // 258 bytes of 0xFF add to 65790, which is 0x00FE modulo 65536.
+            byte[] full = new byte[258];
+            for (int i = 0; i < full.Length; i++)
+                full[i] = 0xFF;
+            Assert.Equal(0x00FE, ByteTools.CalcBytesSum16(full));
+            Assert.Equal(0xFE, ByteTools.CalcBytesSum(full, false));
+            Assert.Equal(0x02, ByteTools.CalcBytesSum(full, true));
         }
 
         [Fact]

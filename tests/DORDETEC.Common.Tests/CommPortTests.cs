@@ -106,6 +106,10 @@ namespace DORDETEC.Common.Tests
             CommPort nineBits = new CommPort { PortNum = "COM1", ByteSize = 9 };
             Assert.Throws<ApplicationException>(() => nineBits.Open());
             Assert.False(nineBits.Opened);
+            // The handle that the failed Open still holds is released by the next Open.
+            nineBits.ByteSize = 8;
+            nineBits.Open();
+            Assert.True(nineBits.Opened);
             nineBits.Close();
             Open("COM1").Close();
         }
