@@ -216,12 +216,12 @@ namespace DORDETEC.Common
         public static byte ConvertBCD(byte b)
         {
             //十位
-            byte low = (byte)(b / 10);
+            byte high = (byte)(b / 10);
             //个位
-            byte high = (byte)(b % 10);
-            // low holds the tens digit and goes to the upper nibble: 42 gives 0x42. Only 0..99 map
-            // to valid BCD; 123 gives 0xC3.
-            return (byte)((low << 4) | high);
+            byte low = (byte)(b % 10);
+            // The tens digit goes to the upper nibble: 42 gives 0x42. Only 0..99 map to valid BCD;
+            // 123 gives 0xC3.
+            return (byte)((high << 4) | low);
         }
 
         /// <summary>
@@ -232,11 +232,11 @@ namespace DORDETEC.Common
         public static byte ConvertBCDToInt(byte b)
         {
             //高4位
-            byte low = (byte)((b >> 4) & 0x0f);
+            byte high = (byte)((b >> 4) & 0x0f);
             //低4位
-            byte high = (byte)(b & 0x0f);
+            byte low = (byte)(b & 0x0f);
             // 0x42 gives 42. Nibbles above 9 are not rejected: 0x1A gives 20.
-            return (byte)(low * 10 + high);
+            return (byte)(high * 10 + low);
         }
 
         /// <summary>
@@ -267,20 +267,20 @@ namespace DORDETEC.Common
             if (addr == null)
                 return "";
 
-            StringBuilder strBuider = new StringBuilder(addr.Length * 3);
+            StringBuilder strBuilder = new StringBuilder(addr.Length * 3);
             foreach (byte b in addr)
             {
                 string str = Convert.ToString(b, 16).PadLeft(2, '0');
                 // Each byte is followed by a colon and the last one is removed below: {0x0A, 0x1B}
                 // gives "0A:1B".
                 str = str.PadRight(3, ':');
-                strBuider.Append(str);
+                strBuilder.Append(str);
             }
-            if (strBuider.Length > 0)
+            if (strBuilder.Length > 0)
             {
-                strBuider = strBuider.Remove(strBuider.Length - 1, 1);
+                strBuilder = strBuilder.Remove(strBuilder.Length - 1, 1);
             }
-            return strBuider.ToString().ToUpper();
+            return strBuilder.ToString().ToUpper();
         }
 
 

@@ -15,8 +15,8 @@ namespace DORDETEC.Common
 
             for (int i = 0; i < data.Length; i++)
 			{
-				byte rem = 0x80;
-				for (; rem > 0; rem >>= 1)
+				byte mask = 0x80;
+				for (; mask > 0; mask >>= 1)
 				{
 				    if ((check & 0x80) != 0)
 					{ 
@@ -27,7 +27,7 @@ namespace DORDETEC.Common
 					{
 				        check <<= 1;
 					}
-					if ((data[i] & rem) > 0)
+					if ((data[i] & mask) > 0)
 					{
 						check ^= 0x31;
 					}

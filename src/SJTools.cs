@@ -190,8 +190,8 @@ namespace DORDETEC.Common
             {
                 // Culture-dependent: a decimal comma or point is read per the current culture, and
                 // any parse failure yields 0.
-                float intValue = float.Parse(intStr.Trim());
-                return intValue;
+                float floatValue = float.Parse(intStr.Trim());
+                return floatValue;
             }
             catch
             {
@@ -392,7 +392,7 @@ namespace DORDETEC.Common
             {
                 return "";
             }
-            string charapters = "1234567890";
+            string characters = "1234567890";
             string randString = "";
             using (RNGCryptoServiceProvider r = new RNGCryptoServiceProvider())
             {
@@ -402,10 +402,10 @@ namespace DORDETEC.Common
                     r.GetBytes(buffer);
                     // The modulo gives a very slight bias toward lower digits because 2^32 is not
                     // a multiple of 10.
-                    int nextInt = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)charapters.Length);
+                    int nextInt = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)characters.Length);
                     // Digits come from a cryptographic generator, and leading zeros are possible,
                     // so the result is text, not a number.
-                    randString += charapters.Substring(nextInt, 1);
+                    randString += characters.Substring(nextInt, 1);
                 }
             }
             return randString;
