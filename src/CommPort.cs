@@ -16,15 +16,15 @@ namespace DORDETEC.Common
         private const uint MAXDWORD = 0xffff;
         private const uint PURGE_TXCLEAR = 0x0004;
         private const uint PURGE_RXCLEAR = 0x0008;
-        private const uint RTS_CONTROL_ENABLE = 0x00000001;
+        private const int RTS_CONTROL_ENABLE = 0x00000001;
         private const int OPEN_EXISTING = 3;
         private const int INVALID_HANDLE_VALUE = -1;
 
 
-        private const uint MS_CTS_ON = ((uint)0x0010);
-        private const uint MS_DSR_ON = ((uint)0x0020);
-        private const uint MS_RING_ON = ((uint)0x0040);
-        private const uint MS_RLSD_ON = ((uint)0x0080);
+        private const uint MS_CTS_ON = 0x0010;
+        private const uint MS_DSR_ON = 0x0020;
+        private const uint MS_RING_ON = 0x0040;
+        private const uint MS_RLSD_ON = 0x0080;
 
         [DllImport("kernel32.dll", EntryPoint = "CreateFile")]
         private static extern int CreateFile(string lpFileName, uint dwDesiredAccess, 
@@ -216,9 +216,9 @@ namespace DORDETEC.Common
             return clearDef;
         }
         /// <summary>
-        /// -1 means no handle is open; Close, Read and Write test for it.
+        /// INVALID_HANDLE_VALUE means no handle is open; Close, Read and Write test for it.
         /// </summary>
-        private int hComm = -1;
+        private int hComm = INVALID_HANDLE_VALUE;
 
 
 
@@ -276,7 +276,7 @@ namespace DORDETEC.Common
                 // XON/XOFF characters and limits.
                 GetCommState(hComm, ref dcbCommPort);
                 dcbCommPort.BaudRate = _baudRate;
-                dcbCommPort.ByteSize = (byte)_byteSize;
+                dcbCommPort.ByteSize = _byteSize;
                 dcbCommPort.StopBits = _stopBits;
                 dcbCommPort.Parity = _parity;
                 // Clearing all flag bits first leaves every field not set below off: no DSR flow
@@ -287,18 +287,16 @@ namespace DORDETEC.Common
                 // Bit 1, fParity: parity checking is enabled only when a parity other than None is
                 // chosen.
                 dcbCommPort.flags = SetDcbFlag(1, Parity == ParityType.None ? 0 : 1, dcbCommPort.flags);//HasParity为0
-                bool bCTSFlag = CTSFlow;
-                if (bCTSFlag)
+                if (CTSFlow)
                 {
                     // Bit 2, fOutxCtsFlow: output is held while the peer drops CTS.
                     dcbCommPort.flags = SetDcbFlag(2, 1, dcbCommPort.flags);
                 }
-                bool bRTSFlag = RTSFlow;
-                if (bRTSFlag)
+                if (RTSFlow)
                 {
-                    // Bits 12-13, fRtsControl = 1 (RTS_CONTROL_ENABLE): RTS is raised while the
-                    // port is open; otherwise the field stays 0 and RTS is held low.
-                    dcbCommPort.flags = SetDcbFlag(12, 1, dcbCommPort.flags);
+                    // Bits 12-13, fRtsControl: RTS is raised while the port is open; otherwise the
+                    // field stays 0 and RTS is held low.
+                    dcbCommPort.flags = SetDcbFlag(12, RTS_CONTROL_ENABLE, dcbCommPort.flags);
                 }     
                 if (!SetCommState(hComm, ref dcbCommPort))
                 {
@@ -315,11 +313,11 @@ namespace DORDETEC.Common
         /// </summary>
         public void Close()
         {
-            // hComm is reset to -1, so a second Close does nothing.
-            if (hComm != -1)
+            // hComm is reset to INVALID_HANDLE_VALUE, so a second Close does nothing.
+            if (hComm != INVALID_HANDLE_VALUE)
             {
                 CloseHandle(hComm);
-                hComm = -1;
+                hComm = INVALID_HANDLE_VALUE;
                 _opened = false;
             }
         }
@@ -331,7 +329,7 @@ namespace DORDETEC.Common
         public byte[] Read(int numBytes)
         {
             byte[] Buffer = new byte[numBytes];
-            if (hComm != -1)
+            if (hComm != INVALID_HANDLE_VALUE)
             {              
                 OVERLAPPED ovlCommPort = new OVERLAPPED();
                 Int32 Read = 0;
@@ -348,7 +346,7 @@ namespace DORDETEC.Common
 
         public int Write(byte[] writeBytes)
         {
-            if (hComm != -1 && _opened )
+            if (hComm != INVALID_HANDLE_VALUE && _opened )
             {
                 OVERLAPPED ovlCommPort = new OVERLAPPED();
                 Int32 Written = 0;
@@ -386,7 +384,7 @@ namespace DORDETEC.Common
         /// </summary>
         public int HasReceiveData()
         {
-            if (hComm != -1 && _opened)
+            if (hComm != INVALID_HANDLE_VALUE && _opened)
             {
                 COMSTAT MyStatus = new COMSTAT();
                 Int32 MyErrors = 0;
